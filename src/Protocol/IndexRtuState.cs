@@ -1,7 +1,5 @@
 using Prism.Events;
 using RenroLin.Currency;
-using RenroLin.DataPreProcessing;
-using RenroLin.DataPreProcessing.RtuDataUpload;
 using RenroLin.Entity.RtuState;
 using RenroLin.Entity.SqlSugar.RtuInfo;
 using RenroLin.Entity.SqlSugar.RtuState;

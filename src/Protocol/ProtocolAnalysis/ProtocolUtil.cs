@@ -1,6 +1,4 @@
 using System.Collections.Concurrent;
-using RenroLin.Entity.Protocol.ProtocolAnalysis;
-using RenroLin.Entity.SqlSugar.DataSources.AnaleData;
 
 namespace RenroLin.Protocol.ProtocolAnalysis
 {

@@ -71,7 +71,7 @@ namespace RenroLin.Protocol.ProtocolAnalysis.YanYu
                 {
                     bytes[i] = 0xFF;
                 }
-                return SystemUtil.Str2HexStr(bytes, 48);
+                return ProtocolUtil.Hex16ToStr(bytes, 48);
             }
             catch
             {
@@ -179,7 +179,7 @@ namespace RenroLin.Protocol.ProtocolAnalysis.YanYu
                 {
                     bytes[i] = 0xFF;
                 }
-                return SystemUtil.Str2HexStr(bytes, 48);
+                return ProtocolUtil.Hex16ToStr(bytes, 48);
             }
             catch (Exception)
             {

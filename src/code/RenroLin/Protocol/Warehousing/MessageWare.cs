@@ -9,9 +9,7 @@ using RenroLin.Entity.SqlSugar.Rec;
 using RenroLin.Event.IndexMessage;
 using RenroLin.Event.Msg;
 using RenroLin.Protocol.ProtocolAnalysis;
-using MELVEVO;
 using static System.Net.Mime.MediaTypeNames;
-using static RenroLin.Currency.SocketAll;
 
 
 namespace RenroLin.Protocol.Warehousing

@@ -7,7 +7,6 @@ using RenroLin.Currency;
 using RenroLin.Entity.SqlSugar.RtuInfo;
 using RenroLin.Protocol.ProtocolAnalysis;
 using RenroLin.Protocol.Tcp;
-using static RenroLin.Currency.SocketAll;
 
 namespace RenroLin.Protocol.Warehousing
 {
