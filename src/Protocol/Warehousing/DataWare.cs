@@ -277,7 +277,6 @@ namespace RenroLin.Protocol.Warehousing
                             }
                             if (TimeSpan != 500)
                             {
-                                var dataHc = DataMap[dataAut.RtuInfo.OnlyId];
                                 dataZY = dataAut.Data - lastZY;
                                 TimeSpan = (int)(dataAut.DataTime - lastTime).TotalMinutes;
                             }

@@ -83,7 +83,7 @@ namespace RenroLin.Protocol.ProtocolAnalysis.YanYu
                             string StrValue = "";
                             if (!VerificationDic.ContainsKey(OnlyId))
                             {
-                                VerificationDic.TryAdd(OnlyId, tStr);
+                                VerificationDic.TryAdd(OnlyId, tStr.Substring(8));
                                 return string.Empty;//不响应设备
                             }
                             VerificationDic.TryGetValue(OnlyId, out StrValue);
@@ -150,7 +150,7 @@ namespace RenroLin.Protocol.ProtocolAnalysis.YanYu
                 if (pos > -1)
                 {
                     var _data = data.Substring(pos);
-                    _data = _data.Substring(1, _data.LastIndexOf("*"));
+                    _data = _data.Substring(1, _data.LastIndexOf("*") - 1);
                     var data2 = System.Text.Encoding.UTF8.GetBytes(_data);
                     if (data2.Length != 8)
                     {

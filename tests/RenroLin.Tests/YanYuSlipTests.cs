@@ -1,0 +1,61 @@
+using RenroLin.Currency;
+using RenroLin.Entity.SqlSugar.WareData;
+using Xunit;
+
+namespace RenroLin.Tests
+{
+    public class YanYuSlipTests
+    {
+        [Fact]
+        public void CodedStationNumberIsDecodedAndTheTextBeforeItHandled()
+        {
+            // #1-DLLggb* 按解密步骤得 1,'-'-0x28=5,'D'-'A'=3,0x100-0xBB=0x45,'g'-'a'=6,0x64-0x16=78
+            var rtu = Centre.Register("15345678", "P");
+            var time = Centre.HourAgo();
+            string frame = Centre.Frame(1, 0x01, Centre.Packet(7, 0x0C, time, 40)) + "#1-DLLggb*";
+
+            string answer = Centre.YanYuProtocol.HandData(Centre.Port, frame, out string frameOnlyId);
+            Centre.YanYuProtocol.HandData(Centre.Port, "$005007#1-DLLggb*", out string dollarOnlyId);
+
+            Assert.Equal((rtu.OnlyId, rtu.OnlyId), (frameOnlyId, dollarOnlyId));
+            Assert.Equal(96, answer.Length);
+            var aut = Centre.Wait(() => SqlSugarConfig.DataSqlSugar.Queryable<YF_DATA_AUT>().First(w => w.STCD == rtu.STCD));
+            Assert.Equal(20.0, aut.DATA);
+        }
+
+        [Fact]
+        public void RamRainAfterAStoredRowLandsWithoutRealTimeRain()
+        {
+            var rtu = Centre.Register("21", "P");
+            var time = Centre.HourAgo();
+            SqlSugarConfig.DataSqlSugar.Insertable(new YF_RAM_AUT { STCD = rtu.STCD, YMDHM = time.AddHours(-1), DATA = 5, DATATYPE = "C" }).ExecuteCommand();
+
+            string frame = Centre.Frame(1, 0x06, Centre.RamPacket(21, 6, time, 20), Centre.RamPacket(21, 6, time.AddMinutes(5), 24));
+            Assert.Equal(96, Centre.YanYuProtocol.HandData(Centre.Port, frame, out _).Length);
+
+            var rows = Centre.Wait(() => SqlSugarConfig.DataSqlSugar.Queryable<YF_RAM_AUT>().Where(w => w.STCD == rtu.STCD).ToList() is { Count: 3 } list ? list : null);
+            Assert.NotNull(rows);
+            Assert.Equal(new[] { 10.0, 12.0 }, rows.Where(w => w.YMDHM >= time).OrderBy(o => o.YMDHM).Select(s => s.DATA));
+        }
+
+        [Fact]
+        public async Task VerificationAnswersTheSecondOfTwoEqualFramesOnly()
+        {
+            Centre.Register("22", "P");
+            var time = Centre.HourAgo();
+            await SystemConfig.Instance.SetIsVerification(true);
+            try
+            {
+                string Send(int serial, int value) => Centre.YanYuProtocol.HandData(Centre.Port, Centre.Frame(serial, 0x01, Centre.Packet(22, 0x0C, time, value)), out _);
+                Assert.Equal("", Send(1, 10));
+                Assert.Equal(96, Send(2, 10).Length);
+                Assert.Equal("", Send(3, 10));
+                Assert.Equal("", Send(4, 11));
+            }
+            finally
+            {
+                await SystemConfig.Instance.SetIsVerification(false);
+            }
+        }
+    }
+}
