@@ -199,7 +199,7 @@ namespace RenroLin.Protocol.RtuState
                                         statu = "Normal";
                                     }
                                 }
-                                if (o.VoitageTime.AddHours(IndexAbnormalHour.WaterAbnormalHour) >= DateTime.Now)
+                                if (o.VoitageTime.AddHours(IndexAbnormalHour.VoltageAbnormalHour) >= DateTime.Now)
                                 {
                                     statu = "Normal";
                                 }

@@ -122,6 +122,22 @@ namespace RenroLin.Tests
         }
 
         /// <summary>
+        /// 等到状态刷新发布出满足条件的行，最多10秒
+        /// </summary>
+        public static List<T> WaitRows<TEvent, T>(Func<List<T>, bool> match) where TEvent : PubSubEvent<List<T>>, new()
+        {
+            List<T> found = null;
+            EventAggregator.GetEvent<TEvent>().Subscribe(rows =>
+            {
+                if (match(rows))
+                {
+                    found = rows;
+                }
+            });
+            return Wait(() => found);
+        }
+
+        /// <summary>
         /// 等到取得的值不为空，最多10秒
         /// </summary>
         public static T Wait<T>(Func<T> get) where T : class
