@@ -1,57 +1,9 @@
-using SqlSugar;
-
 namespace RenroLin.Entity.SqlSugar.WareData
 {
     /// <summary>
-    /// 固态水位数据
+    /// 固态水位数据，列同 YF_DATA_WAT
     /// </summary>
-    public class YF_RAM_WAT
+    public class YF_RAM_WAT : YF_DATA_WAT
     {
-        /// <summary>
-        /// 遥测站编码
-        /// </summary>
-        [SugarColumn(IsPrimaryKey = true)]
-        public string STCD { get; set; }
-
-        /// <summary>
-        /// 数据时间
-        /// </summary>
-        [SugarColumn(IsPrimaryKey = true)]
-        public DateTime YMDHM { get; set; }
-
-        /// <summary>
-        /// 到达时间
-        /// </summary>
-        public DateTime DOWNDATE { get; set; }
-
-        /// <summary>
-        /// 原始数据
-        /// </summary>
-        public double DATA { get; set; }
-
-        /// <summary>
-        /// 水位
-        /// </summary>
-        public double ZR { get; set; }
-
-        /// <summary>
-        /// 流量
-        /// </summary>
-        public double Q { get; set; }
-
-        /// <summary>
-        /// 水势
-        /// </summary>
-        public string ZRTEND { get; set; }
-
-        /// <summary>
-        /// 数据类型
-        /// </summary>
-        public string DATATYPE { get; set; }
-
-        /// <summary>
-        /// 通讯方式
-        /// </summary>
-        public string NFOINDEX { get; set; }
     }
 }
