@@ -250,14 +250,14 @@ namespace RenroLin.Protocol.Warehousing
                 var Auts = new List<YF_RAM_AUT>();
                 dataInfos = dataInfos.OrderBy(o => o.RtuInfo.STCD).ThenBy(t => t.DataTime).ThenBy(t => t.Data).ToList();
                 string StcdTemp = "";
+                double lastZY = 0;
+                DateTime lastTime = DateTime.MinValue;
                 dataInfos.ForEach(dataAut =>
                 {
                     try
                     {
                         if (dataAut.RtuInfo.OnlyId != null && dataAut.RtuInfo.INFO_NO.Contains('P'))
                         {
-                            double lastZY = 0;
-                            DateTime lastTime = DateTime.MinValue;
                             double dataZY = 0;
                             int TimeSpan = 0;
                             var aut = new YF_RAM_AUT() { STCD = dataAut.RtuInfo.STCD, YMDHM = dataAut.DataTime, DOWNDATE = dataAut.DataArrivalTime, DATA = dataAut.Data, NFOINDEX = "5", WTH = $"{dataAut.SetFeaInt}" };
@@ -280,6 +280,8 @@ namespace RenroLin.Protocol.Warehousing
                                 dataZY = dataAut.Data - lastZY;
                                 TimeSpan = (int)(dataAut.DataTime - lastTime).TotalMinutes;
                             }
+                            lastZY = dataAut.Data;
+                            lastTime = dataAut.DataTime;
                             if (dataZY < 0)
                             {
                                 dataZY = Math.Round(dataAut.Data + 4095 * (double)(dataAut.RtuInfo.DWYL), 2);
