@@ -63,23 +63,30 @@ namespace RenroLin.Protocol.RtuState
         {
             if (OnlyId != rtu_Info.OnlyId)
             {
+                var _db = SqlSugarConfig.SysConfigSqlSugar;
                 //修改唯一码以后的操作
                 if (State_AW_Dic.ContainsKey(OnlyId))
                 {
                     State_AW_Dic.Remove(OnlyId);
                     State_AW_Dic.Add(rtu_Info.OnlyId, new YF_STATE_AW { OnlyId = rtu_Info.OnlyId });
+                    _db.Deleteable<YF_STATE_AW>().Where(w => w.OnlyId == OnlyId).ExecuteCommand();
+                    _db.Insertable(State_AW_Dic[rtu_Info.OnlyId]).ExecuteCommand();
                 }
                 //修改唯一码以后的操作
                 if (State_Soil_Dic.ContainsKey(OnlyId))
                 {
                     State_Soil_Dic.Remove(OnlyId);
                     State_Soil_Dic.Add(rtu_Info.OnlyId, new YF_STATE_SOIL { OnlyId = rtu_Info.OnlyId });
+                    _db.Deleteable<YF_STATE_SOIL>().Where(w => w.OnlyId == OnlyId).ExecuteCommand();
+                    _db.Insertable(State_Soil_Dic[rtu_Info.OnlyId]).ExecuteCommand();
                 }
                 //修改唯一码以后的操作
                 if (State_Speed_Dic.ContainsKey(OnlyId))
                 {
                     State_Speed_Dic.Remove(OnlyId);
                     State_Speed_Dic.Add(rtu_Info.OnlyId, new YF_STATE_SPEED { OnlyId = rtu_Info.OnlyId, SpeedType = rtu_Info.QTYPE });
+                    _db.Deleteable<YF_STATE_SPEED>().Where(w => w.OnlyId == OnlyId).ExecuteCommand();
+                    _db.Insertable(State_Speed_Dic[rtu_Info.OnlyId]).ExecuteCommand();
                 }
             }
             else
@@ -185,14 +192,15 @@ namespace RenroLin.Protocol.RtuState
                             if (rtu_Info != null)
                             {
                                 var statu = "Err";
-                                if (rtu_Info.INFO_NO.Contains('P'))
+                                var info_no = rtu_Info.INFO_NO.ToUpper();
+                                if (info_no.Contains('P'))
                                 {
                                     if (o.RainTime.AddHours(IndexAbnormalHour.RainAbnormalHour) >= DateTime.Now)
                                     {
                                         statu = "Normal";
                                     }
                                 }
-                                if (rtu_Info.INFO_NO.Contains('Z') || rtu_Info.INFO_NO.Contains('R') || rtu_Info.INFO_NO.Contains('D'))
+                                if (info_no.Contains('Z') || info_no.Contains('R') || info_no.Contains('D'))
                                 {
                                     if (o.WaterTime.AddHours(IndexAbnormalHour.WaterAbnormalHour) >= DateTime.Now)
                                     {
@@ -224,7 +232,7 @@ namespace RenroLin.Protocol.RtuState
                                 });
                             }
                         });
-                        RainWaterRtus = RainWaterRtus.OrderBy(o => o.RtuPort).ThenBy(t => t.RtuIdInt).ToList();
+                        RainWaterRtus = RainWaterRtus.OrderBy(o => Convert.ToInt32(o.RtuPort)).ThenBy(t => t.RtuIdInt).ToList();
                         //土壤界面
                         var SoilRtus = new List<SoilRtuData>();
                         State_Soil_Dic.Values.ToList().ForEach(o =>
@@ -250,7 +258,7 @@ namespace RenroLin.Protocol.RtuState
                                 });
                             }
                         });
-                        SoilRtus = SoilRtus.OrderBy(o => o.RtuPort).ThenBy(t => t.RtuIdInt).ToList();
+                        SoilRtus = SoilRtus.OrderBy(o => Convert.ToInt32(o.RtuPort)).ThenBy(t => t.RtuIdInt).ToList();
                         //测速界面数据
                         var SpeedRtus = new List<SpeedRtuData>();
                         State_Speed_Dic.Values.ToList().ForEach(o =>
@@ -280,18 +288,18 @@ namespace RenroLin.Protocol.RtuState
                                 });
                             }
                         });
-                        SpeedRtus = SpeedRtus.OrderBy(o => o.RtuPort).ThenBy(t => t.RtuIdInt).ToList();
+                        SpeedRtus = SpeedRtus.OrderBy(o => Convert.ToInt32(o.RtuPort)).ThenBy(t => t.RtuIdInt).ToList();
                         //发送主页面数据
                         eventAggregator.GetEvent<RainWaterEvent>().Publish(RainWaterRtus);
                         eventAggregator.GetEvent<SoilEvent>().Publish(SoilRtus);
                         eventAggregator.GetEvent<SpeedEvent>().Publish(SpeedRtus);
-                        //按配置的间隔刷新
-                        Thread.Sleep(SystemConfig.Instance.RtuStateTime * 1000);
                     }
                     catch (Exception ex)
                     {
                         logger.Exception(ex);
                     }
+                    //按配置的间隔刷新
+                    Thread.Sleep(SystemConfig.Instance.RtuStateTime * 1000);
                 }
             });
         }
@@ -316,36 +324,27 @@ namespace RenroLin.Protocol.RtuState
                     var row = State_AW_Dic[OnlyId];
                     row.SignIp = ClientIp;
                     row.SignTime = LinkTime;
-                    _db.Updateable(new YF_STATE_AW
-                    {
-                        OnlyId = OnlyId,
-                        SignIp = ClientIp,
-                        SignTime = LinkTime
-                    }).ExecuteCommand();
+                    _db.Updateable<YF_STATE_AW>()
+                        .SetColumns(it => it.SignIp == ClientIp)
+                        .SetColumns(it => it.SignTime == LinkTime).Where(w => w.OnlyId == OnlyId).ExecuteCommand();
                 }
                 if (State_Soil_Dic.ContainsKey(OnlyId))
                 {
                     var row = State_Soil_Dic[OnlyId];
                     row.SignIp = ClientIp;
                     row.SignTime = LinkTime;
-                    _db.Updateable(new YF_STATE_SOIL
-                    {
-                        OnlyId = OnlyId,
-                        SignIp = ClientIp,
-                        SignTime = LinkTime
-                    }).ExecuteCommand();
+                    _db.Updateable<YF_STATE_SOIL>()
+                        .SetColumns(it => it.SignIp == ClientIp)
+                        .SetColumns(it => it.SignTime == LinkTime).Where(w => w.OnlyId == OnlyId).ExecuteCommand();
                 }
                 if (State_Speed_Dic.ContainsKey(OnlyId))
                 {
                     var row = State_Speed_Dic[OnlyId];
                     row.SignIp = ClientIp;
                     row.SignTime = LinkTime;
-                    _db.Updateable(new YF_STATE_SPEED
-                    {
-                        OnlyId = OnlyId,
-                        SignIp = ClientIp,
-                        SignTime = LinkTime
-                    }).ExecuteCommand();
+                    _db.Updateable<YF_STATE_SPEED>()
+                        .SetColumns(it => it.SignIp == ClientIp)
+                        .SetColumns(it => it.SignTime == LinkTime).Where(w => w.OnlyId == OnlyId).ExecuteCommand();
                 }
             }
             catch (Exception ex)

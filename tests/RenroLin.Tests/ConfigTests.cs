@@ -55,11 +55,13 @@ namespace RenroLin.Tests
         {
             var moved = new Rtu_Info { OnlyId = SystemUtil.GetOnly("32", 5002), RTUNM = "迁移", PORT = 5002, STID = "32", STCD = "ST32", INFO_NO = "PS", QTYPE = 1, RTUTYPE = "" };
             await config.DelRtuInfo(moved.OnlyId);
+            Centre.IndexRtuState.IndexStateDelRtu(moved.OnlyId);
             var rtu = Centre.Register("31", "PS", 1);
             var water = Centre.Register("36", "Z");
             (bool, bool, bool) StateRows(string OnlyId) => (db.Queryable<YF_STATE_AW>().Any(w => w.OnlyId == OnlyId), db.Queryable<YF_STATE_SOIL>().Any(w => w.OnlyId == OnlyId), db.Queryable<YF_STATE_SPEED>().Any(w => w.OnlyId == OnlyId));
             Assert.Equal((true, true, true), StateRows(rtu.OnlyId));
             Assert.Equal((true, false, false), StateRows(water.OnlyId));
+            Assert.Equal(31, config.GetRtuInfo(rtu.OnlyId).STIDINT);
 
             rtu.RTUNM = "改名";
             Assert.True(await config.UpRtuInfo(rtu.OnlyId, rtu));
@@ -69,6 +71,9 @@ namespace RenroLin.Tests
             Centre.IndexRtuState.IndexStateUp(rtu.OnlyId, moved);
             Assert.Null(config.GetRtuInfo(rtu.OnlyId));
             Assert.Same(moved, config.GetRtuInfo(moved.OnlyId));
+            Assert.Equal(32, moved.STIDINT);
+            Assert.Equal((false, false, false), StateRows(rtu.OnlyId));
+            Assert.Equal((true, true, true), StateRows(moved.OnlyId));
             Assert.False(db.Queryable<Rtu_Info>().Any(w => w.OnlyId == rtu.OnlyId));
             Assert.NotNull(Centre.WaitRows<RainWaterEvent, RainWaterRtuData>(rows => rows.Any(o => o.OnlyId == moved.OnlyId && o.RtuNm == "迁移(32)")));
 
@@ -102,6 +107,7 @@ namespace RenroLin.Tests
 
             var imported = db.Queryable<Rtu_Info>().First(w => w.OnlyId == SystemUtil.GetOnly("33", Centre.Port));
             Assert.Equal(("导入33", 0.5, 10.13), (imported.RTUNM, imported.DWYL, imported.BASEHEIGHT));
+            Assert.Equal(33, config.GetRtuInfo(imported.OnlyId).STIDINT);
             Assert.NotNull(config.GetRtuInfo(SystemUtil.GetOnly("34", Centre.Port)));
             Assert.True(db.Queryable<YF_STATE_AW>().Any(w => w.OnlyId == imported.OnlyId));
             Assert.True(db.Queryable<YF_STATE_SOIL>().Any(w => w.OnlyId == SystemUtil.GetOnly("34", Centre.Port)));
@@ -157,6 +163,10 @@ namespace RenroLin.Tests
             Assert.Equal(100, db.Queryable<ST_ZQRLSYN_B>().First(w => w.OnlyId == OnlyId).Q);
             Assert.Same(zqrlsyns, config.GetZqrlsyn(OnlyId));
             Assert.Null(config.GetLsyInfo("无此站"));
+            Assert.True(await config.UpLsyInfo(OnlyId, new List<YF_LSY_INFO>()));
+            Assert.True(await config.UpLsyDm(OnlyId, new List<YF_LSY_DM>()));
+            Assert.True(await config.UpZqrlsyn(OnlyId, new List<ST_ZQRLSYN_B>()));
+            Assert.Equal((0, 0, 0), (config.GetLsyInfo(OnlyId).Count, config.GetLsyDm(OnlyId).Count, config.GetZqrlsyn(OnlyId).Count));
 
             var soil = new Soil_Info { OnlyId = "墒情" + Guid.NewGuid() };
             Assert.True(await config.SaveSoilInfo(soil));
@@ -168,6 +178,8 @@ namespace RenroLin.Tests
             Assert.True(await config.SaveSqlList(sqlList));
             Assert.Same(sqlList, config.Sql_Infos);
             Assert.Equal(new[] { "水文", "墒情" }, db.Queryable<YF_SQL_INFO>().ToList().Select(s => s.SqlName));
+            Assert.True(await config.SaveSqlList(new List<YF_SQL_INFO>()));
+            Assert.Empty(config.Sql_Infos);
         }
     }
 }

@@ -77,7 +77,7 @@ namespace RenroLin.Tests
         }
 
         [Fact]
-        public void RainIncrementsFollowTheRulesForFirstNormalJumpAndBackwardTime()
+        public void RainIncrementsFollowTheRulesForFirstNormalJumpBackwardTimeAndRollover()
         {
             var rtu = Centre.Register("131", "P");
             var start = Centre.HourAgo().AddMinutes(-30);
@@ -87,9 +87,12 @@ namespace RenroLin.Tests
             Centre.DataWare.AddDataQueue(new List<EnterDataInfo> { Rain(0, 10), Rain(5, 11.5), Rain(10, 71.5) });
             Rows(3);
             Centre.DataWare.AddDataQueue(new List<EnterDataInfo> { Rain(7, 72) });
+            Rows(4);
+            // 计数翻转：1 + 4095×0.5 - 2047 = 1.5
+            Centre.DataWare.AddDataQueue(new List<EnterDataInfo> { Rain(12, 2047), Rain(14, 1) });
 
-            var expected = new[] { (0, "C", 0.0), (5, "C", 1.5), (7, "E", 0.0), (10, "E", 0.0) };
-            Assert.Equal(expected, Rows(4).Select(s => ((int)(s.YMDHM - start).TotalMinutes, s.DATATYPE, s.DTRN)));
+            var expected = new[] { (0, "C", 0.0), (5, "C", 1.5), (7, "E", 0.0), (10, "E", 0.0), (12, "E", 0.0), (14, "C", 1.5) };
+            Assert.Equal(expected, Rows(6).Select(s => ((int)(s.YMDHM - start).TotalMinutes, s.DATATYPE, s.DTRN)));
         }
     }
 }

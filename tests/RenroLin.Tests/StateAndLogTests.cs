@@ -38,19 +38,46 @@ namespace RenroLin.Tests
         }
 
         [Fact]
+        public async Task StateRefreshThatFailsStillWaitsItsInterval()
+        {
+            var rtu = Centre.Register("55", "P");
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(output));
+            try
+            {
+                rtu.INFO_NO = null;
+                await SystemConfig.Instance.UpRtuInfo(rtu.OnlyId, rtu);
+                await Task.Delay(2000);
+            }
+            finally
+            {
+                Console.SetOut(console);
+                Centre.IndexRtuState.IndexStateDelRtu(rtu.OnlyId);
+                await SystemConfig.Instance.DelRtuInfo(rtu.OnlyId);
+            }
+            // 每秒刷新一次，2秒里只有一两次出错
+            Assert.InRange(output.ToString().Split("NullReferenceException").Length - 1, 1, 3);
+        }
+
+        [Fact]
         public void MessagesArePublishedNewestFifteenOfABurstAndAllLogged()
         {
             var events = new EventAggregator();
             var published = new List<string>();
+            string tag = Guid.NewGuid().ToString("N");
             events.GetEvent<LogMessEvent>().Subscribe(message =>
             {
+                if (message.EndsWith($"{tag}-20"))
+                {
+                    throw new InvalidOperationException("订阅方出错");
+                }
                 lock (published)
                 {
                     published.Add(message);
                 }
             });
             var messageWare = new MessageWare(events, Centre.Logger);
-            string tag = Guid.NewGuid().ToString("N");
             void Add(int i) => messageWare.AddRecData(new RecData { RecTime = DateTime.Now, Port = Centre.Port, ClientIp = "127.0.0.1", RecType = "接收", Message = $"{tag}-{i}" });
             for (int i = 0; i < 20; i++)
             {
@@ -59,12 +86,14 @@ namespace RenroLin.Tests
 
             messageWare.RecStart();
             Assert.NotNull(Centre.Wait(() => published.Count == 15 ? published : null));
-            Add(20);
-            Add(21);
-            Assert.NotNull(Centre.Wait(() => published.Count == 17 ? published : null));
-
-            Assert.Equal(Enumerable.Range(5, 17).Select(i => $"{tag}-{i}"), published.Select(m => m.Substring(m.IndexOf(tag))));
             string log = Path.Combine(AppContext.BaseDirectory, $"REC{DateTime.Now:yyyyMMdd}.txt");
+            // 订阅方出错时报文线程照常运行
+            Add(20);
+            Assert.NotNull(Centre.Wait(() => File.ReadAllText(log).Contains($"{tag}-20") ? log : null));
+            Add(21);
+            Assert.NotNull(Centre.Wait(() => published.Count == 16 ? published : null));
+
+            Assert.Equal(Enumerable.Range(5, 15).Append(21).Select(i => $"{tag}-{i}"), published.Select(m => m.Substring(m.IndexOf(tag))));
             Assert.NotNull(Centre.Wait(() => File.ReadAllLines(log).Count(l => l.Contains(tag)) == 22 ? log : null));
         }
     }

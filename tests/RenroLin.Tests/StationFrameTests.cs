@@ -1,3 +1,5 @@
+using System.Net.Sockets;
+using System.Text;
 using RenroLin.Currency;
 using RenroLin.Entity.SqlSugar.RtuState;
 using RenroLin.Entity.SqlSugar.WareData;
@@ -31,6 +33,47 @@ namespace RenroLin.Tests
             Assert.Equal("127.0.0.1", state.SignIp);
             Assert.True(state.SignTime > DateTime.Now.AddMinutes(-1));
             Assert.Equal((50.0, 12.5, 12.5, time), (state.RainValue, state.WaterValue, state.VoitageValue, state.WaterTime));
+
+            // 再次登录只改登录信息
+            Assert.Equal("T030", Centre.Send("$005"));
+            state = SqlSugarConfig.SysConfigSqlSugar.Queryable<YF_STATE_AW>().First(w => w.OnlyId == rtu.OnlyId);
+            Assert.Equal((50.0, 12.5, 12.5, time), (state.RainValue, state.WaterValue, state.VoitageValue, state.WaterTime));
+        }
+
+        [Fact]
+        public void FramesSplitOverTwoReadsOrSentTogetherAreEachAnswered()
+        {
+            var rtu = Centre.Register("8", "Z");
+            var time = Centre.HourAgo();
+            string[] frames = Enumerable.Range(0, 3).Select(i => Centre.Frame(i, 0x01, Centre.Packet(8, 0x0F, time.AddMinutes(5 * i), 100 + i))).ToArray();
+            using var client = new TcpClient("127.0.0.1", Centre.Port);
+            NetworkStream stream = client.GetStream();
+            stream.ReadTimeout = 2000;
+            string Answers(int length)
+            {
+                var buffer = new byte[1024];
+                string answers = "";
+                try
+                {
+                    while (answers.Length < length)
+                    {
+                        answers += Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer));
+                    }
+                }
+                catch (IOException)
+                {
+                }
+                return answers;
+            }
+
+            stream.Write(Encoding.ASCII.GetBytes(frames[0] + frames[1]));
+            Assert.Equal(192, Answers(192).Length);
+            stream.Write(Encoding.ASCII.GetBytes(frames[2].Substring(0, 14)));
+            Thread.Sleep(300);
+            stream.Write(Encoding.ASCII.GetBytes(frames[2].Substring(14)));
+            Assert.Equal(96, Answers(96).Length);
+
+            Assert.NotNull(Centre.Wait(() => SqlSugarConfig.DataSqlSugar.Queryable<YF_DATA_WAT>().Where(w => w.STCD == rtu.STCD).ToList() is { Count: 3 } rows ? rows : null));
         }
 
         [Fact]

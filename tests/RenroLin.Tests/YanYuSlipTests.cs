@@ -28,15 +28,15 @@ namespace RenroLin.Tests
         {
             var rtu = Centre.Register("21", "P");
             var time = Centre.HourAgo();
-            SqlSugarConfig.DataSqlSugar.Insertable(new YF_RAM_AUT { STCD = rtu.STCD, YMDHM = time.AddHours(-1), DATA = 5, DATATYPE = "C" }).ExecuteCommand();
+            SqlSugarConfig.DataSqlSugar.Insertable(new YF_RAM_AUT { STCD = rtu.STCD, YMDHM = time.AddHours(-1), DATA = 2040, DATATYPE = "C" }).ExecuteCommand();
 
-            // 10 比库里的 5 涨 5；12 比同批上一条涨 2；11 回落按翻转算得 2058.5，10分钟内超限记 E
-            string frame = Centre.Frame(1, 0x06, Centre.RamPacket(21, 6, time, 20), Centre.RamPacket(21, 6, time.AddMinutes(30), 24), Centre.RamPacket(21, 6, time.AddMinutes(40), 22));
+            // 2045 比库里的 2040 涨 5；2047 比同批上一条涨 2；1 是计数翻转，1 + 4095×0.5 - 2047 = 1.5
+            string frame = Centre.Frame(1, 0x06, Centre.RamPacket(21, 6, time, 4090), Centre.RamPacket(21, 6, time.AddMinutes(30), 4094), Centre.RamPacket(21, 6, time.AddMinutes(40), 2));
             Assert.Equal(96, Centre.YanYuProtocol.HandData(Centre.Port, frame, out _).Length);
 
             var rows = Centre.Wait(() => SqlSugarConfig.DataSqlSugar.Queryable<YF_RAM_AUT>().Where(w => w.STCD == rtu.STCD).ToList() is { Count: 4 } list ? list : null);
             Assert.NotNull(rows);
-            Assert.Equal(new[] { (10.0, 5.0, "C"), (12.0, 2.0, "C"), (11.0, 0.0, "E") }, rows.Where(w => w.YMDHM >= time).OrderBy(o => o.YMDHM).Select(s => (s.DATA, s.DTRN, s.DATATYPE)));
+            Assert.Equal(new[] { (2045.0, 5.0, "C"), (2047.0, 2.0, "C"), (1.0, 1.5, "C") }, rows.Where(w => w.YMDHM >= time).OrderBy(o => o.YMDHM).Select(s => (s.DATA, s.DTRN, s.DATATYPE)));
         }
 
         [Fact]

@@ -163,7 +163,7 @@ namespace RenroLin.Protocol.Warehousing
                             int TimeSpan = 0;
                             if (!DataMap.ContainsKey(dataAut.RtuInfo.OnlyId))
                             {
-                                var data = DataSqlSugar.Queryable<YF_DATA_AUT>().Where(w => w.STCD == dataAut.RtuInfo.STCD && w.YMDHM <= dataAut.DataTime.AddHours(4) && w.DATATYPE == "C").OrderBy(o => new { o.YMDHM, o.DATA }, OrderByType.Desc).First();
+                                var data = DataSqlSugar.Queryable<YF_DATA_AUT>().Where(w => w.STCD == dataAut.RtuInfo.STCD && w.YMDHM <= dataAut.DataTime && w.DATATYPE == "C").OrderBy(o => new { o.YMDHM, o.DATA }, OrderByType.Desc).First();
                                 if (data == null)
                                 {
                                     DataMap.Add(dataAut.RtuInfo.OnlyId, (dataAut.DataTime, dataAut.Data));
@@ -183,7 +183,7 @@ namespace RenroLin.Protocol.Warehousing
                             }
                             if (dataH < 0) //如果为负数需重新计算
                             {
-                                dataH = Math.Round(dataAut.Data + 4095 * (double)(dataAut.RtuInfo.DWYL), 1);
+                                dataH = Math.Round(dataH + 4095 * (double)(dataAut.RtuInfo.DWYL), 1);
                             }
                             if (TimeSpan < 0)
                             {
@@ -284,7 +284,7 @@ namespace RenroLin.Protocol.Warehousing
                             lastTime = dataAut.DataTime;
                             if (dataZY < 0)
                             {
-                                dataZY = Math.Round(dataAut.Data + 4095 * (double)(dataAut.RtuInfo.DWYL), 2);
+                                dataZY = Math.Round(dataZY + 4095 * (double)(dataAut.RtuInfo.DWYL), 2);
                             }
                             if (TimeSpan < 0)
                             {

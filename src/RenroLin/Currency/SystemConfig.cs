@@ -247,11 +247,11 @@ namespace RenroLin.Currency
             SqlSugarScope sqlSugar = SqlSugarConfig.SysConfigSqlSugar;
             await sqlSugar.Deleteable<YF_SQL_INFO>().ExecuteCommandAsync();
             int y = await sqlSugar.Insertable(SqlList).ExecuteCommandAsync();
-            if (y > 0)
+            if (y == SqlList.Count)
             {
                 sql_Infos = SqlList;
             }
-            return y > 0;
+            return y == SqlList.Count;
         }
 
         #region 修改系统配置
@@ -387,6 +387,7 @@ namespace RenroLin.Currency
         /// <returns></returns>
         public async Task<bool> AddRtuInfo(Rtu_Info rtu_Info)
         {
+            rtu_Info.STIDINT = int.TryParse(rtu_Info.STID, out int stid) ? stid : 256;
             int y = await SqlSugarConfig.SysConfigSqlSugar.Insertable(rtu_Info).ExecuteCommandAsync();
             if (y > 0)
             {
@@ -408,6 +409,7 @@ namespace RenroLin.Currency
         {
             SqlSugarScope sqlSugar = SqlSugarConfig.SysConfigSqlSugar;
             int x = 0;
+            rtu_Info.STIDINT = int.TryParse(rtu_Info.STID, out int stid) ? stid : 256;
             if (RtuInfos.ContainsKey(rtu_Info.OnlyId))
             {
                 RtuInfos.AddOrUpdate(rtu_Info.OnlyId, rtu_Info, (key, value) => value = rtu_Info);
@@ -472,6 +474,7 @@ namespace RenroLin.Currency
                     TOSQLTYPE = Convert.ToInt32(row["TOSQLTYPE"]),//存储类型
                 };
                 rowRtu_Info.OnlyId = SystemUtil.GetOnly(rowRtu_Info.STID, rowRtu_Info.PORT);
+                rowRtu_Info.STIDINT = int.TryParse(rowRtu_Info.STID, out int stid) ? stid : 256;
                 RtuInfoList.Add(rowRtu_Info);
             }
             int OK = await SqlSugarConfig.SysConfigSqlSugar.Insertable(RtuInfoList).ExecuteCommandAsync();
@@ -548,22 +551,22 @@ namespace RenroLin.Currency
             SqlSugarScope sqlSugar = SqlSugarConfig.SysConfigSqlSugar;
             await sqlSugar.Deleteable<ST_ZQRLSYN_B>().Where(w => w.OnlyId == OnlyId).ExecuteCommandAsync();
             int OK = await sqlSugar.Insertable(ZqrlsynList).ExecuteCommandAsync();
-            if (OK > 0)
+            if (OK == ZqrlsynList.Count)
             {
                 Zqrlsyns.AddOrUpdate(OnlyId, ZqrlsynList, (key, value) => value = ZqrlsynList);
             }
-            return OK > 0;
+            return OK == ZqrlsynList.Count;
         }
         public async Task<bool> UpLsyInfo(string OnlyId, List<YF_LSY_INFO> LsyInfoList)
         {
             SqlSugarScope sqlSugar = SqlSugarConfig.SysConfigSqlSugar;
             await sqlSugar.Deleteable<YF_LSY_INFO>().Where(w => w.OnlyId == OnlyId).ExecuteCommandAsync();
             int OK = await sqlSugar.Insertable(LsyInfoList).ExecuteCommandAsync();
-            if (OK > 0)
+            if (OK == LsyInfoList.Count)
             {
                 lsyInfos.AddOrUpdate(OnlyId, LsyInfoList, (key, value) => value = LsyInfoList);
             }
-            return OK > 0;
+            return OK == LsyInfoList.Count;
         }
 
         public async Task<bool> UpLsyDm(string OnlyId, List<YF_LSY_DM> LsyDmList)
@@ -571,11 +574,11 @@ namespace RenroLin.Currency
             SqlSugarScope sqlSugar = SqlSugarConfig.SysConfigSqlSugar;
             await sqlSugar.Deleteable<YF_LSY_DM>().Where(w => w.OnlyId == OnlyId).ExecuteCommandAsync();
             int OK = await sqlSugar.Insertable(LsyDmList).ExecuteCommandAsync();
-            if (OK > 0)
+            if (OK == LsyDmList.Count)
             {
                 LsyDms.AddOrUpdate(OnlyId, LsyDmList, (key, value) => value = LsyDmList);
             }
-            return OK > 0;
+            return OK == LsyDmList.Count;
         }
 
         /// <summary>

@@ -51,9 +51,16 @@ namespace RenroLin.Protocol.ProtocolAnalysis
                         {
                             ProtocolUtil.QueueToList(DatagramQueue).ForEach(datagram =>
                             {
-                                if (datagram.DatagramType == DatagramType.YanYu)
+                                try
                                 {
-                                    dataWare.AddDataQueue(YanYuProtocol.DoDecodeData(datagram));
+                                    if (datagram.DatagramType == DatagramType.YanYu)
+                                    {
+                                        dataWare.AddDataQueue(YanYuProtocol.DoDecodeData(datagram));
+                                    }
+                                }
+                                catch (Exception e)
+                                {
+                                    logger.Exception(e);
                                 }
                             });
                         }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -70,18 +71,22 @@ namespace RenroLin.Protocol.Tcp
                 string clientIp = ((IPEndPoint)client.Client.RemoteEndPoint).Address.ToString();
                 NetworkStream stream = client.GetStream();
                 byte[] buffer = new byte[4096];
+                string pending = "";
                 try
                 {
                     int length;
                     while ((length = await stream.ReadAsync(buffer)) > 0)
                     {
-                        string text = Encoding.ASCII.GetString(buffer, 0, length).Trim();
-                        messageWare.AddRecData(new RecData { RecTime = DateTime.Now, Port = port, ClientIp = clientIp, RecType = "接收", Message = text });
-                        string answer = Answer(port, text, clientIp);
-                        if (!string.IsNullOrEmpty(answer))
+                        pending += Encoding.ASCII.GetString(buffer, 0, length).Trim();
+                        for (string text = TakeFrame(ref pending); text != null; text = TakeFrame(ref pending))
                         {
-                            await stream.WriteAsync(Encoding.ASCII.GetBytes(answer));
-                            messageWare.AddRecData(new RecData { RecTime = DateTime.Now, Port = port, ClientIp = clientIp, RecType = "发送", Message = answer });
+                            messageWare.AddRecData(new RecData { RecTime = DateTime.Now, Port = port, ClientIp = clientIp, RecType = "接收", Message = text });
+                            string answer = Answer(port, text, clientIp);
+                            if (!string.IsNullOrEmpty(answer))
+                            {
+                                await stream.WriteAsync(Encoding.ASCII.GetBytes(answer));
+                                messageWare.AddRecData(new RecData { RecTime = DateTime.Now, Port = port, ClientIp = clientIp, RecType = "发送", Message = answer });
+                            }
                         }
                     }
                 }
@@ -90,6 +95,38 @@ namespace RenroLin.Protocol.Tcp
                     logger.LogInfo(LogLevel.Information, $"{clientIp} 连接断开:{ex.Message}");
                 }
             }
+        }
+
+        /// <summary>
+        /// 从接收缓存取出一条报文：F2F2 帧按头部字数截取（后跟 # 站码时截到 *），不满一帧留待后续接收；其他报文整段取出
+        /// </summary>
+        /// <param name="pending">接收缓存</param>
+        /// <returns>报文，无完整报文为空</returns>
+        private static string TakeFrame(ref string pending)
+        {
+            int end = pending.Length;
+            if (pending.StartsWith("F2F2"))
+            {
+                if (end < 12)
+                {
+                    return null;
+                }
+                if (int.TryParse(pending.AsSpan(8, 4), NumberStyles.HexNumber, null, out int words))
+                {
+                    end = 12 + words * 4;
+                    if (end < pending.Length && pending[end] == '#')
+                    {
+                        end = pending.IndexOf('*', end) + 1;
+                    }
+                }
+            }
+            if (end == 0 || end > pending.Length)
+            {
+                return null;
+            }
+            string text = pending.Substring(0, end);
+            pending = pending.Substring(end).TrimStart();
+            return text;
         }
 
         /// <summary>

@@ -266,7 +266,7 @@ namespace RenroLin.Protocol.ProtocolAnalysis.YanYu
                 {
                     if (head[0] == 0xF2 && head[1] == 0xF2)
                     {
-                        frames = head[4] + head[5];
+                        frames = head[4] * 0x100 + head[5];
                         recode = head[7];
                         if (recode == 0x01 || recode == 0x03)
                         {
@@ -293,7 +293,7 @@ namespace RenroLin.Protocol.ProtocolAnalysis.YanYu
                                 catch (Exception ex)
                                 {
                                     logger.Exception(ex);
-                                    logger.LogInfo(LogLevel.Error, "解析数据 " + receiveMsg.Substring(j * 2, 12) + " 错误：" + ex.Message, "异常");
+                                    logger.LogInfo(LogLevel.Error, "解析数据 " + string.Concat(receiveMsg.Skip(j * 2).Take(12)) + " 错误：" + ex.Message, "异常");
                                 }
                             }
                         }

@@ -45,8 +45,7 @@ namespace RenroLin.Protocol.Warehousing
                         {
                             List<RecData> recDatas = ProtocolUtil.QueueToList(RecDataQueue);
 
-                            SendIndexMessage(recDatas);
-                            StorageData(recDatas);
+                            Task.WaitAll(SendIndexMessage(recDatas), StorageData(recDatas));
                         }
                         else
                         {
@@ -65,7 +64,7 @@ namespace RenroLin.Protocol.Warehousing
         /// <summary>
         /// 记录报文日志
         /// </summary>
-        private async void StorageData(List<RecData> recDatas)
+        private async Task StorageData(List<RecData> recDatas)
         {
             await Task.Run(() =>
             {
@@ -78,7 +77,7 @@ namespace RenroLin.Protocol.Warehousing
         }
 
 
-        private async void SendIndexMessage(List<RecData> recDatas)
+        private async Task SendIndexMessage(List<RecData> recDatas)
         {
             await Task.Run(() =>
             {

@@ -69,7 +69,7 @@ namespace RenroLin.Protocol.Warehousing
                         double randomL = LsyInfo[i].L + ((LsyInfo[i + 1].L - LsyInfo[i].L) / 2);
 
 
-                        List<YF_LSY_DM> subLsyDm_pre = tmpLsyDm.Where(o => o.L < randomL).ToList();
+                        List<YF_LSY_DM> subLsyDm_pre = tmpLsyDm.Where(o => o.L <= randomL).ToList();
 
                         var pointPre = subLsyDm_pre.LastOrDefault();
 
