@@ -57,9 +57,9 @@ namespace RenroLin.Protocol.Warehousing
             {
                 try
                 {
-                    var SqlSugar = SqlSugarConfig.DataSqlSugar;
+                    var DataSqlSugar = SqlSugarConfig.DataSqlSugar;
 
-                    var flowDatas = SqlSugar.Queryable<YF_DATA_LS>().Where(w => w.YMDHM > StartTime && w.YMDHM < DeadTime && w.OnlyId != "1").ToList();
+                    var flowDatas = DataSqlSugar.Queryable<YF_DATA_LS>().Where(w => w.YMDHM > StartTime && w.YMDHM < DeadTime && w.OnlyId != "1").ToList();
 
                     if (flowDatas.Count > 0)
                     {
@@ -74,7 +74,7 @@ namespace RenroLin.Protocol.Warehousing
                             if (lsyInfo == null || lsyDm == null || rtu_Info == null)
                                 return;
 
-                            var wat = SqlSugar.Queryable<YF_DATA_WAT>().First(w => w.STCD == rtu_Info.STCD && w.YMDHM == flowData.YMDHM);
+                            var wat = DataSqlSugar.Queryable<YF_DATA_WAT>().First(w => w.STCD == rtu_Info.STCD && w.YMDHM == flowData.YMDHM);
 
                             if (wat == null || wat.ZR <= 0)
                                 return;
@@ -123,13 +123,13 @@ namespace RenroLin.Protocol.Warehousing
 
                             if (UpdateStatus)
                             {
-                                SqlSugar.Updateable<YF_DATA_LS>()
+                                DataSqlSugar.Updateable<YF_DATA_LS>()
                                     .SetColumns(it => it.Z == wat.ZR)
                                     .SetColumns(it => it.Q == Q)
                                     .SetColumns(it => it.MJ == MJ)
                                     .Where(w => w.STCD == rtu_Info.STCD && w.YMDHM == flowData.YMDHM).ExecuteCommand();
 
-                                SqlSugar.Updateable<YF_DATA_WAT>()
+                                DataSqlSugar.Updateable<YF_DATA_WAT>()
                                     .SetColumns(it => it.Q == Q)
                                     .Where(w => w.STCD == rtu_Info.STCD && w.YMDHM == flowData.YMDHM).ExecuteCommand();
 

@@ -66,21 +66,21 @@ namespace RenroLin.Protocol.Warehousing
                 {
                     if (i < LsyInfo.Count - 1)
                     {
-                        double randomL = LsyInfo[i].L + ((LsyInfo[i + 1].L - LsyInfo[i].L) / 2);
+                        double midL = LsyInfo[i].L + ((LsyInfo[i + 1].L - LsyInfo[i].L) / 2);
 
 
-                        List<YF_LSY_DM> subLsyDm_pre = tmpLsyDm.Where(o => o.L <= randomL).ToList();
+                        List<YF_LSY_DM> subLsyDm_pre = tmpLsyDm.Where(o => o.L <= midL).ToList();
 
                         var pointPre = subLsyDm_pre.LastOrDefault();
 
-                        List<YF_LSY_DM> subLsyDm_pos = tmpLsyDm.Where(o => o.L > randomL).ToList();
+                        List<YF_LSY_DM> subLsyDm_pos = tmpLsyDm.Where(o => o.L > midL).ToList();
 
                         var pointPos = subLsyDm_pos.FirstOrDefault();
 
                         //计算中间插值
-                        var randomH = Math.Round(((pointPre.H * (pointPos.L - randomL) + pointPos.H * (randomL - pointPre.L)) / (pointPos.L - pointPre.L)), 3);
+                        var midH = Math.Round(((pointPre.H * (pointPos.L - midL) + pointPos.H * (midL - pointPre.L)) / (pointPos.L - pointPre.L)), 3);
 
-                        YF_LSY_DM yF_LSY = new YF_LSY_DM { H = randomH, L = randomL };
+                        YF_LSY_DM yF_LSY = new YF_LSY_DM { H = midH, L = midL };
                         subLsyDm_pre.Add(yF_LSY);
                         
                         LsyInfo[i].MJ = Cata_S(subLsyDm_pre, vH);

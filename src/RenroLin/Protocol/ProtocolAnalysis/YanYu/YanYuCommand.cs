@@ -140,30 +140,30 @@ namespace RenroLin.Protocol.ProtocolAnalysis.YanYu
 
                 bytes[34] = (byte)(0 / 0x100);
                 bytes[35] = (byte)(0 % 0x100);
-                int Reocde = 1;
+                int recode = 1;
                 switch (vType)
                 {
                     case 0:
-                        Reocde = 1;
+                        recode = 1;
                         break;
                     case 1:
-                        Reocde = 2;
+                        recode = 2;
                         break;
                     case 2:
-                        Reocde = 128;
+                        recode = 128;
                         break;
                     case 3:
-                        Reocde = 16;
+                        recode = 16;
                         break;
                     case 4:
-                        Reocde = 32;
+                        recode = 32;
                         break;
                     case 5:
-                        Reocde = 64;
+                        recode = 64;
                         break;
                 }
-                bytes[36] = (byte)(Reocde / 0x100);
-                bytes[37] = (byte)(Reocde % 0x100);
+                bytes[36] = (byte)(recode / 0x100);
+                bytes[37] = (byte)(recode % 0x100);
                 //本地时间
                 int btime = bTime.Month * 0x1000 + bTime.Day * 0x80 + bTime.Hour * 0x04 +
                     (Math.Abs(dtNow.Year - bTime.Year));

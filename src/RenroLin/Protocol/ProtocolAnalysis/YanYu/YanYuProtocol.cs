@@ -209,8 +209,8 @@ namespace RenroLin.Protocol.ProtocolAnalysis.YanYu
                     reStr = YanYuCommand.GPRSMSG(OnlyId, 101, vNo);
                     break;
                 case 0x02:
-                    string[] ssd = SystemUtil.GetStidAndPort(OnlyId);
-                    reStr = YanYuCommand.GPRSMSG(SystemUtil.GetOnly(Convert.ToInt32(ReceiveString.Substring(16, 4), 16).ToString(), int.Parse(ssd[1])), 102, vNo);
+                    string[] stidAndPort = SystemUtil.GetStidAndPort(OnlyId);
+                    reStr = YanYuCommand.GPRSMSG(SystemUtil.GetOnly(Convert.ToInt32(ReceiveString.Substring(16, 4), 16).ToString(), int.Parse(stidAndPort[1])), 102, vNo);
                     break;
                 case 0x03:
                     reStr = YanYuCommand.GPRSMSG(OnlyId, 104, vNo);
@@ -310,8 +310,8 @@ namespace RenroLin.Protocol.ProtocolAnalysis.YanYu
                                 string StationNo = Convert.ToInt32(receiveMsg.Substring(16, 4), 16).ToString();
                                 if (proDatagram.OnlyId != null)
                                 {
-                                    string[] xs = SystemUtil.GetStidAndPort(proDatagram.OnlyId);
-                                    StationNo = SystemUtil.GetOnly(StationNo, int.Parse(xs[1]));
+                                    string[] stidAndPort = SystemUtil.GetStidAndPort(proDatagram.OnlyId);
+                                    StationNo = SystemUtil.GetOnly(StationNo, int.Parse(stidAndPort[1]));
                                 }
                                 enterData = GetTelegraph(StationNo, reData, xdFlag);
                                 if (enterData != null)
@@ -385,10 +385,10 @@ namespace RenroLin.Protocol.ProtocolAnalysis.YanYu
             try
             {
                 EnterDataInfo enterDataInfo = new EnterDataInfo();
-                var peek = SystemConfig.Instance.GetRtuInfo(OnlyId);
-                if (peek != null)
+                var rtu_Info = SystemConfig.Instance.GetRtuInfo(OnlyId);
+                if (rtu_Info != null)
                 {
-                    enterDataInfo.RtuInfo = peek;
+                    enterDataInfo.RtuInfo = rtu_Info;
                 }
                 else
                 {
@@ -495,10 +495,10 @@ namespace RenroLin.Protocol.ProtocolAnalysis.YanYu
             try
             {
                 EnterDataInfo enterDataInfo = new EnterDataInfo();
-                var peek = SystemConfig.Instance.GetRtuInfo(OnlyId);
-                if (peek != null)
+                var rtu_Info = SystemConfig.Instance.GetRtuInfo(OnlyId);
+                if (rtu_Info != null)
                 {
-                    enterDataInfo.RtuInfo = peek;
+                    enterDataInfo.RtuInfo = rtu_Info;
                 }
                 else
                 {
@@ -565,10 +565,10 @@ namespace RenroLin.Protocol.ProtocolAnalysis.YanYu
             {
                 EnterDataInfo enterDataInfo = new EnterDataInfo();
                 enterDataInfo.DataType = EnterDataType.Telegraph;
-                var peek = SystemConfig.Instance.GetRtuInfo(OnlyId);
-                if (peek != null)
+                var rtu_Info = SystemConfig.Instance.GetRtuInfo(OnlyId);
+                if (rtu_Info != null)
                 {
-                    enterDataInfo.RtuInfo = peek;
+                    enterDataInfo.RtuInfo = rtu_Info;
                 }
                 else
                 {
