@@ -183,7 +183,7 @@ namespace RenroLin.Protocol.Warehousing
                             }
                             if (dataH < 0) //如果为负数需重新计算
                             {
-                                dataH = Math.Round(dataH + 4095 * (double)(dataAut.RtuInfo.DWYL), 1);
+                                dataH = Math.Round(dataH + 4095 * dataAut.RtuInfo.DWYL, 1);
                             }
                             if (TimeSpan < 0)
                             {
@@ -284,7 +284,7 @@ namespace RenroLin.Protocol.Warehousing
                             lastTime = dataAut.DataTime;
                             if (dataZY < 0)
                             {
-                                dataZY = Math.Round(dataZY + 4095 * (double)(dataAut.RtuInfo.DWYL), 2);
+                                dataZY = Math.Round(dataZY + 4095 * dataAut.RtuInfo.DWYL, 2);
                             }
                             if (TimeSpan < 0)
                             {

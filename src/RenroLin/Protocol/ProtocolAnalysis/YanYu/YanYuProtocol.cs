@@ -64,7 +64,7 @@ namespace RenroLin.Protocol.ProtocolAnalysis.YanYu
             {
                 int stid = Convert.ToInt32(ReceiveString.Substring(12, 2), 16);
                 int kdAdd = Convert.ToInt32(ReceiveString.Substring(16, 2), 16);
-                kdAdd = Convert.ToInt32(SystemUtil.ChangeToStid(stid, kdAdd));
+                kdAdd = SystemUtil.ChangeToStid(stid, kdAdd);
                 var tSdata = StcdDecrypt(ReceiveString, out string tStr);
                 Stcd = tSdata == null ? kdAdd.ToString() : tSdata;
                 OnlyId = SystemUtil.GetOnly(Stcd, Port);
@@ -396,11 +396,11 @@ namespace RenroLin.Protocol.ProtocolAnalysis.YanYu
                 }
 
                 byte type = buffer[1];
-                int month = ((int)buffer[2]) >> 4;
-                int day = ((((int)buffer[2]) & 0x0F) << 1) + (((int)buffer[3]) >> 7);
-                int hour = (((int)buffer[3]) & 0x7F) >> 2;
-                int min = ((((int)buffer[3]) & 0x03) << 4) + (((int)buffer[4]) >> 4);
-                enterDataInfo.Data = ((((int)buffer[4]) & 0x0F) << 8) + ((int)buffer[5]);
+                int month = buffer[2] >> 4;
+                int day = ((buffer[2] & 0x0F) << 1) + (buffer[3] >> 7);
+                int hour = (buffer[3] & 0x7F) >> 2;
+                int min = ((buffer[3] & 0x03) << 4) + (buffer[4] >> 4);
+                enterDataInfo.Data = ((buffer[4] & 0x0F) << 8) + buffer[5];
                 int year = month > DateTime.Now.Month ? (DateTime.Now.Year - 1) : DateTime.Now.Year;
                 enterDataInfo.DataTime = new DateTime(year, month, day, hour, min, 0);
                 xdFlag = xdFlag % 100;
