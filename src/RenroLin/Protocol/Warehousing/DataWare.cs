@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenroLin.Currency;
 using RenroLin.Entity.Protocol;
+using RenroLin.Entity.RtuState;
 using RenroLin.Entity.SqlSugar.WareData;
 using RenroLin.Protocol.ProtocolAnalysis;
 using RenroLin.Protocol.RtuState;
@@ -353,7 +354,7 @@ namespace RenroLin.Protocol.Warehousing
                 {
                     if (dataInfo.RtuInfo.OnlyId != null)
                     {
-                        if (dataInfo.RtuInfo.INFO_NO.Contains('Z') || dataInfo.RtuInfo.INFO_NO.Contains('R') || dataInfo.RtuInfo.INFO_NO.Contains('D') || dataInfo.RtuInfo.QTYPE == 1)
+                        if (dataInfo.RtuInfo.INFO_NO.Contains('Z') || dataInfo.RtuInfo.INFO_NO.Contains('R') || dataInfo.RtuInfo.INFO_NO.Contains('D') || dataInfo.RtuInfo.QTYPE == (int)SpeedType.库容关系)
                         {
                             var wat = new YF_DATA_WAT() { STCD = dataInfo.RtuInfo.STCD, YMDHM = dataInfo.DataTime, DOWNDATE = dataInfo.DataArrivalTime, DATA = dataInfo.RealData, ZR = dataInfo.Data, NFOINDEX = "5", ZRTEND = $"{dataInfo.SetFeaInt}" };
                             if (dataInfo.Data >= 4092 && dataInfo.Data <= 4095 || dataInfo.Data == 2730)
@@ -363,7 +364,7 @@ namespace RenroLin.Protocol.Warehousing
                             else
                             {
                                 wat.DATATYPE = "F";
-                                if (dataInfo.RtuInfo.QTYPE == 1)
+                                if (dataInfo.RtuInfo.QTYPE == (int)SpeedType.库容关系)
                                 {
                                     if (dataInfo.RtuInfo.INFO_NO.Contains("Z") || dataInfo.RtuInfo.INFO_NO.Contains("R") || dataInfo.RtuInfo.INFO_NO.Contains("D"))
                                     {
@@ -413,7 +414,7 @@ namespace RenroLin.Protocol.Warehousing
                         else
                         {
                             wat.DATATYPE = "F";
-                            if (dataInfo.RtuInfo.QTYPE == 1)
+                            if (dataInfo.RtuInfo.QTYPE == (int)SpeedType.库容关系)
                             {
                                 if (dataInfo.RtuInfo.INFO_NO.Contains('Z') || dataInfo.RtuInfo.INFO_NO.Contains('D'))
                                 {
