@@ -377,7 +377,7 @@ namespace RenroLin.Currency
         /// <returns></returns>
         public Rtu_Info GetRtuInfo(string OnlyId)
         {
-            return RtuInfos.GetValueOrDefault(OnlyId); ;
+            return RtuInfos.GetValueOrDefault(OnlyId);
         }
 
         /// <summary>
@@ -492,7 +492,7 @@ namespace RenroLin.Currency
         /// <returns></returns>
         public Soil_Info GetSoilInfo(string OnlyId)
         {
-            return SoilInfos.GetValueOrDefault(OnlyId); ;
+            return SoilInfos.GetValueOrDefault(OnlyId);
         }
 
         /// <summary>
@@ -634,7 +634,7 @@ namespace RenroLin.Currency
                     x += await sqlSugar.Updateable<GprsInfo>()
                     .SetColumns(it => it.IsExisParentPort == gprsInfo.TcpServerPort)
                     .SetColumnsIF(!gprsInfo.IsEnable, it => it.IsEnable == gprsInfo.IsEnable)
-                    .Where(w => w.IsExisParentPort == gprs.TcpServerPort).ExecuteCommandAsync(); ;
+                    .Where(w => w.IsExisParentPort == gprs.TcpServerPort).ExecuteCommandAsync();
                 }
                 else
                 {
@@ -643,7 +643,7 @@ namespace RenroLin.Currency
                     {
                         x += await sqlSugar.Updateable<GprsInfo>()
                         .SetColumns(it =>  it.IsEnable == gprsInfo.IsEnable)
-                        .Where(w => w.TcpServerId == gprs.TcpServerId).ExecuteCommandAsync(); ;
+                        .Where(w => w.TcpServerId == gprs.TcpServerId).ExecuteCommandAsync();
                     }
                 }
                 gprsInfos = sqlSugar.Queryable<GprsInfo>().ToList();

@@ -26,7 +26,7 @@ namespace RenroLin.Protocol.Warehousing
         {
             return Task.Factory.StartNew(() =>
             {
-                while (1 == 1)
+                while (true)
                 {
                     try
                     {
@@ -44,7 +44,7 @@ namespace RenroLin.Protocol.Warehousing
                         logger.Exception(e);
                     }
                 }
-            }, System.Threading.Tasks.TaskCreationOptions.LongRunning);
+            }, TaskCreationOptions.LongRunning);
         }
 
         

@@ -9,7 +9,6 @@ using RenroLin.Entity.SqlSugar.Rec;
 using RenroLin.Event.IndexMessage;
 using RenroLin.Event.Msg;
 using RenroLin.Protocol.ProtocolAnalysis;
-using static System.Net.Mime.MediaTypeNames;
 
 
 namespace RenroLin.Protocol.Warehousing
@@ -37,7 +36,7 @@ namespace RenroLin.Protocol.Warehousing
         {
             logger.LogInfo(LogLevel.Verbose, "启动报文线程");
             return Task.Factory.StartNew(() => {
-                while (1 == 1)
+                while (true)
                 {
                     try
                     {
